@@ -31,9 +31,17 @@ namespace DotNetServiceLib
         /// <param name="contextFileName">Context filename.</param>
         public ApplicationContext(string contextFileName)
         {
-            // Only stores the path; nothing in this class reads it or loads a Spring context from
-            // it.
             this.contextFileName = contextFileName;
+        }
+
+        /// <summary>
+        /// Loads the Spring context from the stored path, which starts its scheduled tasks.
+        /// </summary>
+        /// <param name="message">Set to a line naming the file and the objects it defined.</param>
+        public void Load(ref string message)
+        {
+            IApplicationContext context = new XmlApplicationContext(contextFileName);
+            message = string.Format("Spring context '{0}' was loaded with objects: {1}.", contextFileName, string.Join(", ", context.GetObjectDefinitionNames()));
         }
     }
 }
