@@ -100,6 +100,7 @@ namespace DotNetServiceLib
         {
 
             bool isClassFound = false;
+            bool isMethodInvoked = false;
 
             // Load assembly and check for errors
             bool characteristicsAreCorrect = true;
@@ -139,16 +140,17 @@ namespace DotNetServiceLib
                 Type type = null;
                 object instanceOfTask = null;
 
-                // For static methods no type is looked up, so type stays null and the GetMethod
-                // calls below would throw a NullReferenceException.
+                // A static method needs only its type, looked up by full name without an instance.
                 if (!_methodIsStatic)
                     type = this.GetClassInstance(className, out instanceOfTask);
+                else
+                    type = _assembly.GetType(className);
 
                 // Fire method
-                if ((type != null && instanceOfTask != null) || _methodIsStatic)
+                if (type != null && (instanceOfTask != null || _methodIsStatic))
                 {
-                    // Set only when an instance was created; a class that exists but cannot be
-                    // built still reports "could not be found" below.
+                    // For an instance method, set only when an instance was created; a class that
+                    // exists but cannot be built still reports "could not be found" below.
                     isClassFound = true;
                     // Find method and check for errors
                     MethodInfo method;
@@ -164,9 +166,7 @@ namespace DotNetServiceLib
                         // Append each provided type to the list
                         foreach (KeyValuePair<string, string> kvp in listOfArguments)
                         {
-                            // An unresolved type leaves a null slot and does not advance index, so
-                            // argumentsType keeps trailing nulls and GetMethod may throw
-                            // ArgumentNullException.
+                            // An unresolved type leaves a null slot, so no method is looked up.
                             if (Type.GetType(kvp.Key) != null)
                                 argumentsType[index++] = Type.GetType(kvp.Key);
                             else
@@ -177,7 +177,7 @@ namespace DotNetServiceLib
                         }
                         // The exact parameter types decide the overload; a method taking an int
                         // will not match an argument declared as System.Int64.
-                        method = type.GetMethod(methodName, argumentsType);
+                        method = characteristicsAreCorrect ? type.GetMethod(methodName, argumentsType) : null;
                     }
                     else
                         method = type.GetMethod(methodName);
@@ -201,6 +201,7 @@ namespace DotNetServiceLib
                             // returnValue stays as the caller passed it if the invoke throws, and
                             // a void method sets it to null.
                             returnValue = method.Invoke(instanceOfTask, argumentsValues);
+                            isMethodInvoked = true;
 
                             if (_loggingIsEnabled)
                             {
@@ -251,9 +252,7 @@ namespace DotNetServiceLib
                 log.Error(string.Format("A class with the name '{0}' could not be found. Don't forget to specify the class's fullname (for example: System.IO.Directory).", className));
             }
 
-            // Reflects only load and argument-type checks; a method that was not found, or whose
-            // invoke threw, still returns true.
-            return characteristicsAreCorrect;
+            return isMethodInvoked;
         }
 
         /// <summary>
