@@ -50,8 +50,7 @@ namespace DotNetServiceLib.Core
                     }
                     else
                     {
-                        // The response's ToString gives its type name, not the status or body.
-                        log.Error(string.Format("URL return status was not OK 200 {0}", response.ToString()));
+                        log.Error(string.Format("URL return status was not OK 200 {0}", (int)response.StatusCode));
                     }
 
                     // Skipped when an exception is thrown after the response is obtained, leaving

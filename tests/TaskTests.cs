@@ -1,0 +1,82 @@
+using Xunit;
+
+namespace DotNetService.Tests
+{
+    /// <summary>
+    /// Each task run from a context file loaded through ApplicationContext.Load.
+    /// </summary>
+    public class TaskTests
+    {
+        private static readonly string assembly = Context.Beside("DotNetServiceAssembly.dll");
+
+        [Fact]
+        public void TaskMethodCallsStaticMethodsAndTheHostsConfigLoaders()
+        {
+            Context.Load("01:00:00",
+                Context.Job("TaskMethod", "Target", assembly, "ClassName", "DotNetServiceAssembly.StaticMethod.ReferenceType",
+                    "MethodName", "WithStringParameter", "Arguments", "System.String | from a static method"),
+                Context.Job("TaskMethod", "Target", assembly, "ClassName", "DotNetServiceAssembly.LoadAppSettings.AppSettingLoader",
+                    "MethodName", "TryToLoad", "Arguments", "System.String | SampleSetting"),
+                Context.Job("TaskMethod", "Target", assembly, "ClassName", "DotNetServiceAssembly.LoadAppSettings.ConnectionStringLoader",
+                    "MethodName", "TryToLoad", "Arguments", "System.String | SampleConnection"));
+
+            Assert.True(Log.Has("Returned object: from a static method."));
+            Assert.True(Log.Has("Returned object: Value of SampleSetting."));
+            Assert.True(Log.Has("Returned object: Data Source=127.0.0.1,1433;Initial Catalog=Sample;"));
+        }
+
+        [Fact]
+        public void TaskMethodInteropHandsTheOriginsValueToTheDestination()
+        {
+            Context.Load("01:00:00", Context.Job("TaskMethodInterop",
+                "Target", assembly, "ClassName", "DotNetServiceAssembly.InstanceMethod.ValueType",
+                "MethodName", "WithUInt32Parameter", "Arguments", "System.UInt32 | 4000000001",
+                "TargetDestination", assembly, "ClassNameDestination", "DotNetServiceAssembly.InstanceMethod.ReferenceType",
+                "MethodNameDestination", "WithStringParameter", "ArgumentsDestination", "System.String | destination got returnValue"));
+
+            Assert.True(Log.Has("Returned object: destination got 4000000001."));
+        }
+
+        [Fact]
+        public void TaskURLGetsTheURLAndLogsItsStatus()
+        {
+            Web web = new Web();
+            Context.Load("01:00:00", Context.Job("TaskURL", "Target", web.Url + "status/200"), Context.Job("TaskURL", "Target", web.Url + "status/204"));
+
+            Assert.True(web.Received("GET /status/200"));
+            Assert.True(Log.Has("HTTP petition to " + web.Url + "status/200 returned OK 200."));
+            Assert.True(web.Received("GET /status/204"));
+            Assert.True(Log.Has("URL return status was not OK 200 204"));
+        }
+
+        [Fact]
+        public void TaskWebServicePostsAndLogsTheResponse()
+        {
+            Web web = new Web();
+            Context.Load("01:00:00", Context.Job("TaskWebService", "Target", web.Url + "status/200"));
+
+            Assert.True(web.Received("POST /status/200"));
+            Assert.True(Log.Has("Webservice's response was: answer to POST /status/200."));
+        }
+
+        [Fact]
+        public void TaskFailuresAreLogged()
+        {
+            Web web = new Web();
+            Context.Load("01:00:00",
+                Context.Job("TaskMethod", "Target", assembly, "ClassName", "DotNetServiceAssembly.LoadAppSettings.AppSettingLoader",
+                    "MethodName", "TryToLoad", "Arguments", "System.String | MissingSetting"),
+                Context.Job("TaskMethodInterop", "Target", assembly, "ClassName", "DotNetServiceAssembly.InstanceMethod.ReferenceType",
+                    "MethodName", "ReceiveString", "Arguments", "System.String | nothing back"),
+                Context.Job("TaskURL", "Target", web.Url + "status/500"),
+                Context.Job("TaskURL"),
+                Context.Job("TaskWebService"));
+
+            Assert.True(Log.Has("Setting with name MissingSetting could not be loaded."));
+            Assert.True(Log.Has("Invoking method 'ReceiveString' on class 'DotNetServiceAssembly.InstanceMethod.ReferenceType' had no result value."));
+            Assert.True(Log.Has("An error occured while firing URL " + web.Url + "status/500"));
+            Assert.True(Log.Has("No URL was provided."));
+            Assert.True(Log.Has("Webservice's URL is missing."));
+        }
+    }
+}
