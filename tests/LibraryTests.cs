@@ -1,11 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using DotNetServiceLib;
 using Xunit;
 
 namespace DotNetService.Tests
 {
     /// <summary>
-    /// MethodActivator and ArgumentParser called as a library's users call them.
+    /// MethodActivator, ArgumentParser and ProcessUtil called as a library's users call them.
     /// </summary>
     public class LibraryTests
     {
@@ -58,6 +60,16 @@ namespace DotNetService.Tests
             Assert.Equal("five", ArgumentParser.Try("five", "System.Int32"));
             Assert.Equal("5", ArgumentParser.Try("5", "Int32"));
             Assert.Equal("ab", ArgumentParser.Try("ab", "System.Char"));
+        }
+
+        [Fact]
+        public void ProcessUtilSeesWhetherAProcessOfThatNameRuns()
+        {
+            Process sleep = Process.Start("sleep", "5");
+
+            Assert.True(ProcessUtil.IsProcessOpen("sleep"));
+            Assert.False(ProcessUtil.IsProcessOpen(Guid.NewGuid().ToString()));
+            sleep.Kill();
         }
     }
 }

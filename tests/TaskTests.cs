@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace DotNetService.Tests
@@ -23,6 +26,22 @@ namespace DotNetService.Tests
             Assert.True(Log.Has("Returned object: from a static method."));
             Assert.True(Log.Has("Returned object: Value of SampleSetting."));
             Assert.True(Log.Has("Returned object: Data Source=127.0.0.1,1433;Initial Catalog=Sample;"));
+        }
+
+        [Fact]
+        public void TaskExeStartsItsTargetUnlessItRuns()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            string script = Path.Combine(folder, "exe-task.sh");
+            string started = Path.Combine(folder, "started.txt");
+            File.WriteAllText(script, "#!/bin/sh\necho \"$@\" >> " + started + "\nsleep 4\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            Context.Load("00:00:01", Context.Job("TaskExe", "Target", script, "Arguments", "first second"));
+
+            Assert.True(Log.Has(script + ", args: first second, next fire time"));
+            Assert.True(Log.Has("The following process exe-task.sh is already running."));
+            Assert.Equal(new[] { "first second" }, File.ReadAllLines(started));
         }
 
         [Fact]
@@ -69,6 +88,7 @@ namespace DotNetService.Tests
                 Context.Job("TaskMethodInterop", "Target", assembly, "ClassName", "DotNetServiceAssembly.InstanceMethod.ReferenceType",
                     "MethodName", "ReceiveString", "Arguments", "System.String | nothing back"),
                 Context.Job("TaskURL", "Target", web.Url + "status/500"),
+                Context.Job("TaskExe", "Target", "/no/such/exe-task"),
                 Context.Job("TaskURL"),
                 Context.Job("TaskWebService"));
 
@@ -76,6 +96,7 @@ namespace DotNetService.Tests
             Assert.True(Log.Has("Invoking method 'ReceiveString' on class 'DotNetServiceAssembly.InstanceMethod.ReferenceType' had no result value."));
             Assert.True(Log.Has("An error occured while firing URL " + web.Url + "status/500"));
             Assert.True(Log.Has("No URL was provided."));
+            Assert.True(Log.Has("Executable file could not be found at /no/such/exe-task"));
             Assert.True(Log.Has("Webservice's URL is missing."));
         }
     }
