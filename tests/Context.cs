@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security;
+using System.Threading;
 using DotNetServiceLib;
 
 namespace DotNetService.Tests
@@ -11,6 +12,13 @@ namespace DotNetService.Tests
     /// </summary>
     public static class Context
     {
+        static Context()
+        {
+            // Each loaded context's Quartz scheduler holds a pool thread for as long as the tests
+            // run; the jobs need pool threads of their own to fire on time.
+            ThreadPool.SetMinThreads(100, 100);
+        }
+
         /// <summary>
         /// A job of a task class of DotNetServiceLib.Core, with its job data given as key, value, ...
         /// </summary>

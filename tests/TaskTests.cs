@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Xunit;
 
 namespace DotNetService.Tests
@@ -54,6 +57,27 @@ namespace DotNetService.Tests
                 "MethodNameDestination", "WithStringParameter", "ArgumentsDestination", "System.String | destination got returnValue"));
 
             Assert.True(Log.Has("Returned object: destination got 4000000001."));
+        }
+
+        [Fact]
+        public void TaskMSSQLStoredProcedureRunsTheProcedureOnTheServer()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            StringBuilder output = new StringBuilder();
+            Process server = Programs.Start(AppDomain.CurrentDomain.BaseDirectory, "mono", "TdsServer.exe " + port + " NightlyCleanup", output);
+            Assert.True(Programs.Shows(output, "Listening on 127.0.0.1:" + port));
+            string connection = "Data Source=127.0.0.1," + port + ";Initial Catalog=Sample;User ID=sa;Password=sample";
+            Context.Load("00:00:01",
+                Context.Job("TaskMSSQLStoredProcedure", "SqlConnectionString", connection, "StoredProcedureName", "NightlyCleanup"),
+                Context.Job("TaskMSSQLStoredProcedure", "SqlConnectionString", connection, "StoredProcedureName", "NoSuchProcedure"));
+
+            Assert.True(Programs.Shows(output, "NightlyCleanup"));
+            Assert.True(Log.Has("Invoking stored procedure 'NoSuchProcedure' throwed error", "Could not find stored procedure 'NoSuchProcedure'."));
+            Assert.True(Log.Wait(() => Log.Count("Invoking stored procedure 'NoSuchProcedure'.") > 1));
+            server.Kill();
         }
 
         [Fact]

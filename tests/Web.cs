@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace DotNetService.Tests
 {
@@ -22,7 +22,7 @@ namespace DotNetService.Tests
         {
             listener.Start();
             Url = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)listener.LocalEndpoint).Port);
-            Task.Run(() => Serve());
+            new Thread(Serve) { IsBackground = true }.Start();
         }
 
         public string Url { get; private set; }
