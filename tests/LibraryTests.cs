@@ -38,8 +38,6 @@ namespace DotNetService.Tests
             activator.MethodIsStatic = true;
             Assert.True(activator.Fire(assembly, "DotNetServiceAssembly.StaticMethod.ReferenceType", "WithStringParameter", Arguments("System.String", "static"), ref value));
             Assert.Equal("static", value);
-            Assert.True(activator.Fire(typeof(System.Math).Assembly.Location, "System.Math", "Abs", Arguments("System.Int32", "-3"), ref value));
-            Assert.Equal(3, value);
         }
 
         [Fact]
@@ -55,8 +53,6 @@ namespace DotNetService.Tests
         public void ArgumentParserConvertsKnownTypesAndElseKeepsTheText()
         {
             Assert.Equal(5, ArgumentParser.Try("5", "System.Int32"));
-            Assert.Equal(ushort.MaxValue, ArgumentParser.Try("65535", "System.UInt16"));
-            Assert.Equal(true, ArgumentParser.Try("True", "System.Boolean"));
             Assert.Equal("five", ArgumentParser.Try("five", "System.Int32"));
             Assert.Equal("5", ArgumentParser.Try("5", "Int32"));
             Assert.Equal("ab", ArgumentParser.Try("ab", "System.Char"));

@@ -16,18 +16,29 @@ namespace DotNetService.Tests
             get { return File.ReadAllText(Context.Beside("spring-objects.xml")); }
         }
 
+        /// <summary>
+        /// Starts the service from the folder as the README does; returns its process id.
+        /// </summary>
+        private static string StartService(string folder)
+        {
+            string lockFile = Path.Combine(folder, "service.lock");
+            Programs.Start(folder, "mono-service", "-d:" + folder + " -l:" + lockFile + " DotNetService.exe", new StringBuilder()).WaitForExit();
+            // The daemon writes its process id once the starting process has exited.
+            Log.Wait(() => File.Exists(lockFile) && File.ReadAllText(lockFile) != "");
+            return File.ReadAllText(lockFile);
+        }
+
         [Fact]
         public void ServiceLogsLoadAndItsTaskThenItsStop()
         {
             string folder = Programs.Copy("001_DotNetService", Shipped);
             string log = Path.Combine(folder, "DotNetService.log");
-            string lockFile = Path.Combine(folder, "service.lock");
-            Programs.Start(folder, "mono-service", "-d:" + folder + " -l:" + lockFile + " DotNetService.exe", new StringBuilder()).WaitForExit();
+            string pid = StartService(folder);
 
             Assert.True(Programs.Shows(log, "was loaded with objects: scheduler, methodTrigger, methodJob."));
             Assert.True(Programs.Shows(log, "The method WithIntParameter was succesfully invoked."));
             Assert.True(Programs.Shows(log, "Returned object: 5."));
-            Process.Start("kill", File.ReadAllText(lockFile)).WaitForExit();
+            Process.Start("kill", pid).WaitForExit();
             Assert.True(Programs.Shows(log, "'DotNetCustomService' was stopped."));
         }
 
@@ -36,15 +47,14 @@ namespace DotNetService.Tests
         {
             string folder = Programs.Copy("001_DotNetService", null);
             string log = Path.Combine(folder, "DotNetService.log");
-            string lockFile = Path.Combine(folder, "service.lock");
-            Programs.Start(folder, "mono-service", "-d:" + folder + " -l:" + lockFile + " DotNetService.exe", new StringBuilder()).WaitForExit();
+            string pid = StartService(folder);
 
             Assert.True(Programs.Shows(log, "[FATAL]"));
             Assert.True(Programs.Shows(log, "Spring context was not found in: " + folder));
-            Process alive = Process.Start("kill", "-0 " + File.ReadAllText(lockFile));
+            Process alive = Process.Start("kill", "-0 " + pid);
             alive.WaitForExit();
             Assert.Equal(0, alive.ExitCode);
-            Process.Start("kill", File.ReadAllText(lockFile)).WaitForExit();
+            Process.Start("kill", pid).WaitForExit();
         }
 
         [Fact]
