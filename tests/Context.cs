@@ -34,7 +34,7 @@ namespace DotNetService.Tests
         /// <summary>
         /// The objects file: a scheduler, and a trigger and a job object for each job.
         /// </summary>
-        public static string Objects(string interval, params string[] jobs)
+        private static string Objects(string interval, params string[] jobs)
         {
             string refs = string.Concat(jobs.Select((job, i) => string.Format("<ref object='trigger{0}'/>", i)));
             string objects = string.Concat(jobs.Select((job, i) => string.Format(

@@ -85,7 +85,7 @@ namespace Spring.Scheduling.Quartz
     {
         public Task Execute(IJobExecutionContext context)
         {
-            ExecuteInternal(new JobExecutionContext(context.NextFireTimeUtc.HasValue ? context.NextFireTimeUtc.Value.UtcDateTime : (DateTime?)null));
+            ExecuteInternal(new JobExecutionContext(context.NextFireTimeUtc?.UtcDateTime));
             return Task.CompletedTask;
         }
 
