@@ -30,6 +30,8 @@ namespace DotNetService.Tests
             Assert.True(Log.Has("Argument 'System.Nothing - 1' was not recognized."));
             Assert.False(activator.Fire(assembly, "DotNetServiceAssembly.NoSuchClass", "WithIntParameter", Arguments("System.Int32", "1")));
             Assert.True(Log.Has("A class with the name 'DotNetServiceAssembly.NoSuchClass' could not be found."));
+            Assert.False(activator.Fire(Context.Beside("DotNetServiceLib.dll"), "DotNetServiceLib.ApplicationContext", "Load", Arguments("System.String", "x")));
+            Assert.True(Log.Has("Class 'ApplicationContext' could no be loaded. It has no public parameterless constructor."));
             Assert.False(activator.Fire(assembly, "DotNetServiceAssembly.InstanceMethod.ValueType", "NoSuchMethod", Arguments("System.Int32", "1")));
             Assert.True(Log.Has("No matching method with name 'NoSuchMethod' could be found."));
             Assert.False(activator.Fire(assembly, "DotNetServiceAssembly.InstanceMethod.ValueType", "WithIntParameter", new List<KeyValuePair<string, string>>()));

@@ -285,7 +285,7 @@ namespace DotNetServiceLib
                     try
                     {
                         // Needs a public parameterless constructor; a missing one throws
-                        // MissingMethodException, which is not caught here.
+                        // MissingMethodException, caught below like a failing constructor.
                         taskInstance = Activator.CreateInstance(type);
 
                         if (_loggingIsEnabled)
@@ -300,6 +300,11 @@ namespace DotNetServiceLib
                     catch (TargetInvocationException exc)
                     {
                         log.Error(string.Format("Class '{0}' could no be loaded. Please review the inner exception.", type.Name));
+                        log.Error(exc.ToString());
+                    }
+                    catch (MissingMethodException exc)
+                    {
+                        log.Error(string.Format("Class '{0}' could no be loaded. It has no public parameterless constructor.", type.Name));
                         log.Error(exc.ToString());
                     }
 
