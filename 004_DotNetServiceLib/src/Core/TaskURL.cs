@@ -61,6 +61,9 @@ namespace DotNetServiceLib.Core
                 {
                     // Let's take a peak at the Error Code.
                     log.Error(string.Format("An error occured while firing URL {0}: {1}", target, exc.ToString()));
+                    // An error status comes with its response, which is closed to free its connection.
+                    if (exc.Response != null)
+                        exc.Response.Close();
                 }
             }
             else
