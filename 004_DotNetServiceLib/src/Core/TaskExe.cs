@@ -62,7 +62,7 @@ namespace DotNetServiceLib.Core
                                 this.name,
                                 target,
                                 arguments,
-                                context.NextFireTimeUtc.Value.ToLocalTime()));
+                                context.NextFireTimeUtc?.ToLocalTime()));
                         }
                     }
                     else
