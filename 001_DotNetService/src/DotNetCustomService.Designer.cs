@@ -28,7 +28,7 @@ namespace DotNetService
         /// </summary>
         private void InitializeComponent() {
             this.components = new System.ComponentModel.Container();
-            this.ServiceName = "Service1";
+            this.ServiceName = "DotNetService";
         }
 
         #endregion
