@@ -31,7 +31,7 @@ namespace DotNetService.Tests
         [Fact]
         public void ServiceLogsLoadAndItsTaskThenItsStop()
         {
-            string folder = Programs.Copy("001_DotNetService", Shipped);
+            string folder = Programs.Copy("DotNetService", Shipped);
             string log = Path.Combine(folder, "DotNetService.log");
             string pid = StartService(folder);
 
@@ -45,7 +45,7 @@ namespace DotNetService.Tests
         [Fact]
         public void ServiceWithoutContextLogsFatalAndStaysUp()
         {
-            string folder = Programs.Copy("001_DotNetService", null);
+            string folder = Programs.Copy("DotNetService", null);
             string log = Path.Combine(folder, "DotNetService.log");
             string pid = StartService(folder);
 
@@ -60,7 +60,7 @@ namespace DotNetService.Tests
         [Fact]
         public void InstallUtilRunsProjectInstaller()
         {
-            string folder = Programs.Copy("001_DotNetService", Shipped);
+            string folder = Programs.Copy("DotNetService", Shipped);
             StringBuilder output = new StringBuilder();
             Process install = Programs.Start(folder, "mono", "/usr/lib/mono/4.5/installutil.exe DotNetService.exe", output);
             install.WaitForExit();
@@ -72,7 +72,7 @@ namespace DotNetService.Tests
         [Fact]
         public void ConsolePrintsLoadAndItsTaskUntilAKey()
         {
-            string folder = Programs.Copy("002_dotNetServiceConsole", Shipped);
+            string folder = Programs.Copy("dotNetServiceConsole", Shipped);
             StringBuilder output = new StringBuilder();
             // script gives the program a terminal, from which Console.ReadKey reads the key.
             Process console = Programs.Start(folder, "script", "-qfec \"mono dotNetServiceConsole.exe\" /dev/null", output);
@@ -88,7 +88,7 @@ namespace DotNetService.Tests
         [Fact]
         public void ConsoleWithoutContextPrintsWhereItLooked()
         {
-            string folder = Programs.Copy("002_dotNetServiceConsole", null);
+            string folder = Programs.Copy("dotNetServiceConsole", null);
             StringBuilder output = new StringBuilder();
             Process console = Programs.Start(folder, "mono", "dotNetServiceConsole.exe", output);
             console.StandardInput.Close();

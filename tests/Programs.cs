@@ -11,7 +11,7 @@ namespace DotNetService.Tests
     public static class Programs
     {
         /// <summary>
-        /// Copies a program's output folder (e.g. "001_DotNetService") to a new folder; the shipped
+        /// Copies a program's output folder (e.g. "DotNetService") to a new folder; the shipped
         /// spring-objects.xml is replaced by the given text, or removed when it is null.
         /// </summary>
         public static string Copy(string part, string springObjects)
