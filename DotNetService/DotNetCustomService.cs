@@ -40,12 +40,12 @@ namespace DotNetService
                 ApplicationContext context = new ApplicationContext(path2CFile);
 
                 // Load fills this through ref; it is logged as returned, even if empty.
-                string ProcessName = "";
+                string message = "";
                 
                 // init spring objects
-                context.Load(ref ProcessName);
+                context.Load(ref message);
 
-                log.Info(ProcessName);
+                log.Info(message);
             }
             catch (Exception ex)
             {

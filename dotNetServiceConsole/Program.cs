@@ -21,9 +21,9 @@ namespace dotNetServiceConsole
 			if (File.Exists(applicationPath))
 			{
 				ApplicationContext context = new ApplicationContext(applicationPath);
-				string input = "";
-				context.Load(ref input);
-				Console.WriteLine(input);
+				string message = "";
+				context.Load(ref message);
+				Console.WriteLine(message);
 			}
 			else
 			{
