@@ -371,8 +371,7 @@ namespace DotNetServiceLib
             string argumentValue = "";
 
             int lastPosition = 0;
-            char[] argumentBytes = arg.ToCharArray();
-            foreach (char c in argumentBytes)
+            foreach (char c in arg)
             {
                 if (c == '|')
                 {

@@ -17,7 +17,7 @@ namespace dotNetServiceConsole
 
 			// The path is built in the working folder, not beside the executable, so starting the
 			// program from another folder makes the file look missing.
-			string applicationPath = Directory.GetCurrentDirectory().ToString() + "\\" + ApplicationContext.FileName;
+			string applicationPath = Directory.GetCurrentDirectory() + "\\" + ApplicationContext.FileName;
 			if (File.Exists(applicationPath))
 			{
 				ApplicationContext context = new ApplicationContext(applicationPath);

@@ -9,7 +9,7 @@ namespace DotNetServiceAssembly.LoadAppSettings {
         /// </summary>
         public static string TryToLoad(string settingName) {
             if (ConfigurationManager.AppSettings[settingName] != null) {
-                return ConfigurationManager.AppSettings[settingName].ToString();
+                return ConfigurationManager.AppSettings[settingName];
             }
             else {
                 // The message names the missing setting so a caller can see which key failed.
